@@ -32,6 +32,8 @@ namespace BloomWebExportUI
 
         public ExportResult exportResult;
         public ProgressCB m_progressCB;
+        private C_ImportFinish_CB m_importFinishCB;
+        private C_ProgressData_CB m_importProgressCB;
         public ThreadObject() { exportResult.Reset(); }
 
         private void c_importFinish_cb(String serializedExportResult)
@@ -50,7 +52,9 @@ namespace BloomWebExportUI
         {
             exportResult.Reset();
 
-            BloomWebExporter_set_cb(c_importFinish_cb, c_importProgressBar_cb);
+            m_importFinishCB = c_importFinish_cb;
+            m_importProgressCB = c_importProgressBar_cb;
+            BloomWebExporter_set_cb(m_importFinishCB, m_importProgressCB);
             Task<ExportResult> _task = Task.Run(() =>
             {
                 //------------------------------------------------

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace TestSupport
+{
+    // Reaches a form's private controls and handlers, pumps the message loop, answers file dialogs.
+    public static class FormDriver
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static T Get<T>(object target, string name)
+        {
+            var type = target as Type ?? target.GetType();
+            var field = type.GetField(name, Any);
+            return (T)field.GetValue(target is Type ? null : target);
+        }
+
+        public static void Set(object target, string name, object value)
+        {
+            var type = target as Type ?? target.GetType();
+            type.GetField(name, Any).SetValue(target is Type ? null : target, value);
+        }
+
+        public static object Call(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, Any).Invoke(target, args);
+        }
+
+        public static void Click(object form, string handler)
+        {
+            Call(form, handler, form, EventArgs.Empty);
+        }
+
+        public static string Status(object form)
+        {
+            return Get<Label>(form, "idStatusMessageValue").Text;
+        }
+
+        public static void PumpUntil(Func<bool> done, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("the form did not finish in time; open: " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Text)) + "; context " + SynchronizationContext.Current);
+                Application.DoEvents();
+                (SynchronizationContext.Current as PumpedContext)?.RunPosted();
+                Thread.Sleep(20);
+            }
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            var end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
+        }
+
+        // Stops the endless wait loop that an import/export leaves running until its token is cancelled.
+        public static void CancelLeftover(object owner, string field = "cancellationTokenSource")
+        {
+            Get<CancellationTokenSource>(owner, field)?.Cancel();
+        }
+
+        // The next file dialog is answered with fileName (null: cancelled).
+        public static void AnswerFileDialog(string fileName)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            int seen = 0;
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName.Contains("DialogForm") && f.Visible);
+                if (dialog == null || ++seen < 3) // answer once the dialog's modal loop runs
+                    return;
+                var controls = dialog.Controls.Cast<Control>().ToList();
+                controls.OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = fileName ?? "";
+                controls.OfType<Button>().First(b => b.Text == (fileName == null ? "Cancel" : "Save")).PerformClick();
+            };
+            timer.Start();
+        }
+
+        // Runs body on a UI thread of its own (a fresh message queue), rethrowing what it throws.
+        public static void OnUiThread(Action body)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new PumpedContext());
+                try { body(); } catch (Exception e) { failure = e; }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw new Exception(failure.Message, failure);
+        }
+
+        // As a WinForms program runs: from its output folder, with the UI thread's synchronization context.
+        public static void StartAsProgram()
+        {
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        }
+    }
+
+    // The synchronization context of a UI thread of a test's own: awaits resume when PumpUntil pumps.
+    public sealed class PumpedContext : SynchronizationContext
+    {
+        readonly System.Collections.Concurrent.ConcurrentQueue<Action> posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+        public override void Post(SendOrPostCallback d, object state) { posted.Enqueue(() => d(state)); }
+
+        public void RunPosted()
+        {
+            Action next;
+            while (posted.TryDequeue(out next))
+                next();
+        }
+    }
+
+    // A loopback HTTP server (127.0.0.1) that serves fixed bodies by path and records each query.
+    public sealed class LoopbackServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+        public readonly List<string> Queries = new List<string>();
+        public readonly string Root;
+
+        public LoopbackServer()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Root = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(Root);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public string Serve(string path, string body)
+        {
+            lock (files) files[path] = Encoding.ASCII.GetBytes(body);
+            return Root + path;
+        }
+
+        void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                byte[] body;
+                lock (files)
+                {
+                    Queries.Add(context.Request.Url.Query);
+                    files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out body);
+                }
+                context.Response.StatusCode = body == null ? 404 : 200;
+                if (body != null)
+                {
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                }
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() { listener.Close(); }
+    }
+}
