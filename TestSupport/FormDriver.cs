@@ -8,6 +8,9 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
+// The tests share the process environment (BLOOMCE_DESKTOP) and one display: one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TestSupport
 {
     // Reaches a form's private controls and handlers, pumps the message loop, answers file dialogs.
@@ -31,6 +34,21 @@ namespace TestSupport
         public static object Call(object target, string name, params object[] args)
         {
             return target.GetType().GetMethod(name, Any).Invoke(target, args);
+        }
+
+        // Runs check on the first form of type T that shows, then closes it.
+        public static void WhenShown<T>(Action<T> check) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                try { check(form); } finally { form.Close(); }
+            };
+            timer.Start();
         }
 
         public static void Click(object form, string handler)
@@ -132,6 +150,7 @@ namespace TestSupport
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
         public readonly List<string> Queries = new List<string>();
+        public int ChunkDelay; // milliseconds between 16 KiB chunks, for a slow download
         public readonly string Root;
 
         public LoopbackServer()
@@ -168,7 +187,15 @@ namespace TestSupport
                 if (body != null)
                 {
                     context.Response.ContentLength64 = body.Length;
-                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    try
+                    {
+                        for (int at = 0; at < body.Length; at += 16384)
+                        {
+                            context.Response.OutputStream.Write(body, at, Math.Min(16384, body.Length - at));
+                            Thread.Sleep(ChunkDelay);
+                        }
+                    }
+                    catch (HttpListenerException) { } // the client went away
                 }
                 context.Response.Close();
             }
