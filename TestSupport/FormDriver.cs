@@ -77,7 +77,7 @@ namespace TestSupport
         public static void Pump(int milliseconds)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);
-            while (DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(20); }
+            PumpUntil(() => DateTime.Now > end);
         }
 
         // Stops the endless wait loop that an import/export leaves running until its token is cancelled.
@@ -112,6 +112,7 @@ namespace TestSupport
                 Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
                 WindowsFormsSynchronizationContext.AutoInstall = false;
                 SynchronizationContext.SetSynchronizationContext(new PumpedContext());
+                Application.DoEvents(); // Mono makes the thread's message queue, so that its timers tick
                 try { body(); } catch (Exception e) { failure = e; }
             });
             thread.SetApartmentState(ApartmentState.STA);

@@ -276,6 +276,70 @@ void AdBloomNavis_export_to_bloom(struct navis_export param)
     send_to_bloomce(param.mesh_filename ? param.mesh_filename : "", fields);
 }
 
+/* GRevitExportToBloom and its parts, as DrariDor lays them out (packed). */
+#pragma pack(push, 1)
+struct revit_coords
+{
+    double angle;
+    double projectZeroPoint_feet[3], projectBasePoint_feet[3], projectBasePointShared_feet[3];
+    double surveyBasePoint_feet[3], surveyBasePointShared_feet[3];
+};
+struct revit_box
+{
+    const char *name;
+    double min_feet[3], max_feet[3];
+};
+struct revit_export
+{
+    const char *doc_name;
+    const char *mesh_filename;
+    double angle, elevation, eastwest, northsouth;
+    struct revit_coords coords;
+    int num_sectionbox;
+    struct revit_box sectionBox;
+    int num_scopebox;
+    int isbloomce;
+};
+#pragma pack(pop)
+
+static void add_xyz(cJSON *o, const char *name, const double *v)
+{
+    cJSON_AddItemToObject(o, name, cJSON_CreateDoubleArray(v, 3));
+}
+
+static cJSON *box_json(const struct revit_box *box)
+{
+    cJSON *o = cJSON_CreateObject();
+    cJSON_AddStringToObject(o, "name", box->name ? box->name : "");
+    add_xyz(o, "min_feet", box->min_feet);
+    add_xyz(o, "max_feet", box->max_feet);
+    return o;
+}
+
+void AdBloom_export_to_bloomce_REVIT3(struct revit_export param, struct revit_box *scope_boxes)
+{
+    cJSON *fields = cJSON_CreateObject();
+    cJSON_AddStringToObject(fields, "doc_name", param.doc_name ? param.doc_name : "");
+    cJSON_AddNumberToObject(fields, "angle", param.angle);
+    cJSON_AddNumberToObject(fields, "elevation", param.elevation);
+    cJSON_AddNumberToObject(fields, "eastwest", param.eastwest);
+    cJSON_AddNumberToObject(fields, "northsouth", param.northsouth);
+    cJSON *coords = cJSON_AddObjectToObject(fields, "coords");
+    cJSON_AddNumberToObject(coords, "angle", param.coords.angle);
+    add_xyz(coords, "projectZeroPoint_feet", param.coords.projectZeroPoint_feet);
+    add_xyz(coords, "projectBasePoint_feet", param.coords.projectBasePoint_feet);
+    add_xyz(coords, "projectBasePointShared_feet", param.coords.projectBasePointShared_feet);
+    add_xyz(coords, "surveyBasePoint_feet", param.coords.surveyBasePoint_feet);
+    add_xyz(coords, "surveyBasePointShared_feet", param.coords.surveyBasePointShared_feet);
+    if (param.num_sectionbox > 0)
+        cJSON_AddItemToObject(fields, "sectionBox", box_json(&param.sectionBox));
+    cJSON *boxes = cJSON_AddArrayToObject(fields, "scopeBoxes");
+    for (int i = 0; i < param.num_scopebox; i++)
+        cJSON_AddItemToArray(boxes, box_json(&scope_boxes[i]));
+    cJSON_AddNumberToObject(fields, "isbloomce", param.isbloomce);
+    send_to_bloomce(param.mesh_filename ? param.mesh_filename : "", fields);
+}
+
 /* ---- the update server's answer: BloomCE's versioning.json ---- */
 char *AdBloomRevNav_versioning(const char *production_type)
 {

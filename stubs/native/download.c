@@ -79,7 +79,8 @@ int stub_download(const char *url, const char *sas, const char *path, stub_progr
     if (rc != CURLE_OK) {
         char message[512];
         snprintf(message, sizeof message, "Error: %s", curl_easy_strerror(rc));
-        stub_report(cb, 0, message);
+        if (rc != CURLE_ABORTED_BY_CALLBACK) /* a cancelled download is not an error */
+            stub_report(cb, 0, message);
         remove(path);
         return -1;
     }

@@ -9,7 +9,7 @@ typedef void (*stub_progress_cb)(const char *serialized_progress_data);
 void stub_report(stub_progress_cb cb, int progress0_100, const char *message);
 
 /* Downloads url (+ sas) into path, reporting progress; stops when *cancel turns non-zero.
- * Returns 0 on success; otherwise reports the error, removes the partial file and returns -1. */
+ * Returns 0 on success; otherwise reports the error (not a cancel), removes the partial file and returns -1. */
 int stub_download(const char *url, const char *sas, const char *path, stub_progress_cb cb, volatile int *cancel);
 
 #endif

@@ -418,14 +418,14 @@ namespace DrariDor
 
 
             if (success)
-                    this.tx.Commit();
+                    this.tx?.Commit();
                 else
-                    this.tx.RollBack();
+                    this.tx?.RollBack();
                 this.tx = null;
             }
             catch (Exception exc)
             {
-                this.tx.RollBack();
+                this.tx?.RollBack();
                 this.tx = null;
 
                 idStatusMessageValue.Text = "CloudEngine did not send any data";

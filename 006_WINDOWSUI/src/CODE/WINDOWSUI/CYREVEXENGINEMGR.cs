@@ -471,17 +471,17 @@ namespace DrariDor
                 progressBar1.Visible = false;
                 if (doImporting)
                 {
-                    tx.Commit(); // to import into an actual document
+                    tx?.Commit(); // to import into an actual document
                 }
                 else
                 {
-                    tx.RollBack(); // rollback the imports
+                    tx?.RollBack(); // rollback the imports
                 }
                 tx = null;
             }
             catch (System.Exception ex)
             {
-                tx.RollBack(); // rollback the imports
+                tx?.RollBack(); // rollback the imports
                 tx = null;
                 idStatusMessageValue.Text = "CloudEngine did not send any data";
                 idStatusMessageValue.ForeColor
