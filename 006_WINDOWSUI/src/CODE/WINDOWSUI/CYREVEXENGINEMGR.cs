@@ -1311,7 +1311,7 @@ namespace DrariDor
         {
             ProjectPosition position = doc.ActiveProjectLocation.GetProjectPosition(XYZ.Zero);
             // more than 10 miles (in feet) apart
-            if (Math.Abs(position.EastWest - data.eastwest) > 52800.0 || Math.Abs(position.NorthSouth - data.northsouth) > 52800.0)
+            if (Math.Abs(position.EastWest - data.eastwest) > 52800.0 || Math.Abs(position.NorthSouth - data.northSouth) > 52800.0)
             {
                 if (position.EastWest != 0.0 || position.NorthSouth != 0.0)
                 {
@@ -1320,10 +1320,10 @@ namespace DrariDor
             }
             if (position.EastWest == 0.0 && position.NorthSouth == 0.0)
             {
-                if (data.eastwest != 0.0 || data.northsouth != 0.0)
+                if (data.eastwest != 0.0 || data.northSouth != 0.0)
                 {
                     position.EastWest = data.eastwest;
-                    position.NorthSouth = data.northsouth;
+                    position.NorthSouth = data.northSouth;
                     position.Elevation = data.elevation;
                     position.Angle = data.angle;
                     doc.ActiveProjectLocation.SetProjectPosition(XYZ.Zero, position);
