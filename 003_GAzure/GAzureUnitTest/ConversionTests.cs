@@ -59,10 +59,23 @@ namespace GAzureUnitTest
     public class TokenCacheConfigTests
     {
         [Fact]
-        public void The_cache_folder_exists_once_the_config_is_used()
+        public void The_config_creates_its_cache_folder()
         {
-            Assert.EndsWith("BloomCE", GAzure.TokenCacheConfig.CacheDir);
-            Assert.True(Directory.Exists(GAzure.TokenCacheConfig.CacheDir));
+            // The user's home, for this process, is a new folder: the config must create BloomCE in it.
+            string home = Environment.GetEnvironmentVariable("HOME");
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("HOME", root);
+            try
+            {
+                string expected = Path.Combine(root, "BloomCE");
+                Assert.Equal(expected, GAzure.TokenCacheConfig.CacheDir);
+                Assert.True(Directory.Exists(expected));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+                Directory.Delete(root, true);
+            }
         }
     }
 }

@@ -61,7 +61,7 @@ namespace AddinBloomTest
         }
 
         [Fact]
-        public void Loading_reads_the_update_answer_and_unloading_ends_AdBloom()
+        public void Loading_reads_the_update_answer_and_unloading_runs()
         {
             File.WriteAllText(Path.Combine(bloomce, "versioning.json"), "{\"current_version\":\"4.0\",\"new_version\":\"4.1\"}");
             var record = LoadAddin();

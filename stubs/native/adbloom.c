@@ -264,14 +264,21 @@ struct navis_export
     double angle, elevation, eastwest, northsouth, units_conversion_factor;
 };
 
-void AdBloomNavis_export_to_bloom(struct navis_export param)
+/* The fields both exports pass: the document's name and its project position. */
+static cJSON *export_fields(const char *doc_name, double angle, double elevation, double eastwest, double northsouth)
 {
     cJSON *fields = cJSON_CreateObject();
-    cJSON_AddStringToObject(fields, "doc_name", param.doc_name ? param.doc_name : "");
-    cJSON_AddNumberToObject(fields, "angle", param.angle);
-    cJSON_AddNumberToObject(fields, "elevation", param.elevation);
-    cJSON_AddNumberToObject(fields, "eastwest", param.eastwest);
-    cJSON_AddNumberToObject(fields, "northsouth", param.northsouth);
+    cJSON_AddStringToObject(fields, "doc_name", doc_name ? doc_name : "");
+    cJSON_AddNumberToObject(fields, "angle", angle);
+    cJSON_AddNumberToObject(fields, "elevation", elevation);
+    cJSON_AddNumberToObject(fields, "eastwest", eastwest);
+    cJSON_AddNumberToObject(fields, "northsouth", northsouth);
+    return fields;
+}
+
+void AdBloomNavis_export_to_bloom(struct navis_export param)
+{
+    cJSON *fields = export_fields(param.doc_name, param.angle, param.elevation, param.eastwest, param.northsouth);
     cJSON_AddNumberToObject(fields, "units_conversion_factor", param.units_conversion_factor);
     send_to_bloomce(param.mesh_filename ? param.mesh_filename : "", fields);
 }
@@ -318,12 +325,7 @@ static cJSON *box_json(const struct revit_box *box)
 
 void AdBloom_export_to_bloomce_REVIT3(struct revit_export param, struct revit_box *scope_boxes)
 {
-    cJSON *fields = cJSON_CreateObject();
-    cJSON_AddStringToObject(fields, "doc_name", param.doc_name ? param.doc_name : "");
-    cJSON_AddNumberToObject(fields, "angle", param.angle);
-    cJSON_AddNumberToObject(fields, "elevation", param.elevation);
-    cJSON_AddNumberToObject(fields, "eastwest", param.eastwest);
-    cJSON_AddNumberToObject(fields, "northsouth", param.northsouth);
+    cJSON *fields = export_fields(param.doc_name, param.angle, param.elevation, param.eastwest, param.northsouth);
     cJSON *coords = cJSON_AddObjectToObject(fields, "coords");
     cJSON_AddNumberToObject(coords, "angle", param.coords.angle);
     add_xyz(coords, "projectZeroPoint_feet", param.coords.projectZeroPoint_feet);

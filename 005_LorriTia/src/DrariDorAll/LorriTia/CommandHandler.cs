@@ -82,9 +82,10 @@ namespace DrariDor
 
         public void set(Element scopeBox)
         {
-            BoundingBoxXYZ bb = scopeBox.get_BoundingBox(null);
-            min_feet = new double[] { bb.Min.X, bb.Min.Y, bb.Min.Z };
-            max_feet = new double[] { bb.Max.X, bb.Max.Y, bb.Max.Z };
+            RevitSectionBox box = new RevitSectionBox();
+            box.set(scopeBox.get_BoundingBox(null));
+            min_feet = box.min_feet;
+            max_feet = box.max_feet;
         }
     };
 
