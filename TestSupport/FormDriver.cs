@@ -25,12 +25,6 @@ namespace TestSupport
             return (T)field.GetValue(target is Type ? null : target);
         }
 
-        public static void Set(object target, string name, object value)
-        {
-            var type = target as Type ?? target.GetType();
-            type.GetField(name, Any).SetValue(target is Type ? null : target, value);
-        }
-
         public static object Call(object target, string name, params object[] args)
         {
             return target.GetType().GetMethod(name, Any).Invoke(target, args);
@@ -74,28 +68,23 @@ namespace TestSupport
             }
         }
 
-        public static void Pump(int milliseconds)
-        {
-            var end = DateTime.Now.AddMilliseconds(milliseconds);
-            PumpUntil(() => DateTime.Now > end);
-        }
-
         // Stops the endless wait loop that an import/export leaves running until its token is cancelled.
         public static void CancelLeftover(object owner, string field = "cancellationTokenSource")
         {
             Get<CancellationTokenSource>(owner, field)?.Cancel();
         }
 
-        // The next file dialog is answered with fileName (null: cancelled).
+        // The next file dialog on this thread is answered with fileName (null: cancelled). Mono answers a
+        // second modal dialog on one thread at once with the first one's result: one dialog per UI thread.
         public static void AnswerFileDialog(string fileName)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            int seen = 0;
             timer.Tick += (s, e) =>
             {
                 var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().FullName.Contains("DialogForm") && f.Visible);
-                if (dialog == null || ++seen < 3) // answer once the dialog's modal loop runs
+                if (dialog == null)
                     return;
+                timer.Stop();
                 var controls = dialog.Controls.Cast<Control>().ToList();
                 controls.OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = fileName ?? "";
                 controls.OfType<Button>().First(b => b.Text == (fileName == null ? "Cancel" : "Save")).PerformClick();
