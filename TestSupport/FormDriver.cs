@@ -96,19 +96,27 @@ namespace TestSupport
         public static void OnUiThread(Action body)
         {
             Exception failure = null;
+            bool done = false;
             var thread = new Thread(() =>
             {
-                Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-                WindowsFormsSynchronizationContext.AutoInstall = false;
-                SynchronizationContext.SetSynchronizationContext(new PumpedContext());
-                Application.DoEvents(); // Mono makes the thread's message queue, so that its timers tick
-                try { body(); } catch (Exception e) { failure = e; }
+                try
+                {
+                    Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    SynchronizationContext.SetSynchronizationContext(new PumpedContext());
+                    Application.DoEvents(); // Mono makes the thread's message queue, so that its timers tick
+                    body();
+                    done = true;
+                }
+                catch (Exception e) { failure = e; }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             thread.Join();
             if (failure != null)
                 throw new Exception(failure.Message, failure);
+            if (!done)
+                throw new Exception("the UI thread ended before its work was done");
         }
 
         // As a WinForms program runs: from its output folder, with the UI thread's synchronization context.
