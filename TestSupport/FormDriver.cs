@@ -16,13 +16,11 @@ namespace TestSupport
     // Reaches a form's private controls and handlers, pumps the message loop, answers file dialogs.
     public static class FormDriver
     {
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         public static T Get<T>(object target, string name)
         {
-            var type = target as Type ?? target.GetType();
-            var field = type.GetField(name, Any);
-            return (T)field.GetValue(target is Type ? null : target);
+            return (T)target.GetType().GetField(name, Any).GetValue(target);
         }
 
         public static object Call(object target, string name, params object[] args)
