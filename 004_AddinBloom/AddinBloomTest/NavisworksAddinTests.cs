@@ -171,7 +171,7 @@ namespace AddinBloomTest
         }
 
         [Fact]
-        public void Import_from_the_desktop_with_nothing_to_send_or_BloomCE_stopped_says_so()
+        public void Import_from_the_desktop_with_nothing_to_send_a_bad_snapshot_or_BloomCE_stopped_says_so()
         {
             OnUiThread(() =>
             {
@@ -179,6 +179,13 @@ namespace AddinBloomTest
                 {
                     Click(dialog, "btn_Import_Click");
                     PumpUntil(() => Text(dialog) == "CloudEngine was not able to send any data");
+                    CancelLeftover(dialog);
+                }
+                File.WriteAllText(Path.Combine(bloomce, "snapshot.json"), "not json");
+                using (var dialog = new CYREVEXENGINEMGR())
+                {
+                    Click(dialog, "btn_Import_Click");
+                    PumpUntil(() => Status(dialog).StartsWith("Import failed: "));
                     CancelLeftover(dialog);
                 }
                 Environment.SetEnvironmentVariable("BLOOMCE_DESKTOP", null);

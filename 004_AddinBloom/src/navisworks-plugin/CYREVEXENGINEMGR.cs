@@ -84,6 +84,7 @@ namespace NavisworksBloom
         delegate void C_AdProgressData_CB(string serializedProgressData); //can't use IntPtr because _C_AdProgressData_CB needs the void* to be already allocated.
         delegate void C_ChatMemberJoined_CB( string chat_member, int joined);
         delegate void C_BloomStatus_CB(string bloom_status);
+        C_BloomStatus_CB m_bloomStatusCB; // held while the native library keeps it
         bool IsDwg = true;
         bool IsFittedCylinders = true;
         bool IsPointCloud = true;
@@ -106,7 +107,8 @@ namespace NavisworksBloom
             {
                 chat_member_joined_cb("BloomCE", 0);
             }
-            AdBloom_set_bloom_status_cb(unused_bloom_status_cb);
+            m_bloomStatusCB = unused_bloom_status_cb;
+            AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
             gb_Export.Text = "Export to " + ProdInfo.shortName;
             gb_Import.Text = "Import from " + ProdInfo.shortName;
@@ -440,6 +442,9 @@ namespace NavisworksBloom
             }
             catch (Exception ex)
             {
+                idStatusMessageValue.Text = "Import failed: " + ex.Message;
+                idStatusMessageValue.ForeColor = System.Drawing.Color.FromArgb(220, 0, 0);
+                progressBar1.Visible = false;
             }
         }
 
@@ -702,6 +707,7 @@ namespace NavisworksBloom
         protected override void Dispose(bool disposing)
         {
             AdBloom_reset_chat_member_joined_cb();
+            AdBloom_set_bloom_status_cb(null);
             if (disposing && (components != null))
             {
                 components.Dispose();

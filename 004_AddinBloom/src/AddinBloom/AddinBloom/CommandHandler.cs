@@ -144,6 +144,8 @@ namespace NavisworksBloom
             if (ver != null) {
                 ProdInfo.version = ver.ReadLine();
                 ProdInfo.version = ver.ReadLine();
+                ver.Close();
+                AdBloom_version(ProdInfo.version);
             }
             
             if (name == "ID_BloomConnectButton")
