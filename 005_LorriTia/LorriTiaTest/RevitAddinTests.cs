@@ -263,6 +263,30 @@ namespace RevitAddinTest
         }
 
         [Fact]
+        public void Export_during_an_import_leaves_the_import_its_transaction()
+        {
+            using (var server = new LoopbackServer { ChunkDelay = 50 })
+            {
+                string url = server.Serve("site.rcp", new string('x', 400000));
+                OnUiThread(() =>
+                {
+                    using (var dialog = NewDialog())
+                    {
+                        dialog.Show();
+                        Get<RichTextBox>(dialog, "richTextBoxURL").Text = "{\"url\":\"" + url + "\",\"sas\":\"\"}";
+                        Click(dialog, "btn_Import_Click");
+                        PumpUntil(() => Status(dialog).StartsWith("Downloading"));
+                        Click(dialog, "btn_Export_Click");
+                        PumpUntil(() => Status(dialog).StartsWith("Successfully imported data."));
+                        CancelLeftover(dialog);
+                    }
+                });
+            }
+            Assert.Single(document.Elements.OfType<PointCloudInstance>());
+            Assert.Equal("BloomConnect: committed", document.LastTransaction);
+        }
+
+        [Fact]
         public void Export_hands_the_ifc_positions_and_boxes_to_BloomCE_and_leaves_the_document()
         {
             WriteProject();

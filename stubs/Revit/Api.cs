@@ -226,6 +226,7 @@ namespace Autodesk.Revit.DB
         public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public IEnumerable<Element> Elements { get { return elements; } }
         public string LastTransaction { get; internal set; }
+        internal Transaction openTransaction;
 
         internal T Add<T>(T element) where T : Element
         {
@@ -256,6 +257,7 @@ namespace Autodesk.Revit.DB
     }
 
     // Keeps what was added under it on Commit, drops it (and any new project position) on RollBack.
+    // A document has one open transaction at a time; only an open one can be committed or rolled back.
     public class Transaction : IDisposable
     {
         readonly Document document;
@@ -267,14 +269,27 @@ namespace Autodesk.Revit.DB
 
         public void Start()
         {
+            if (document.openTransaction != null)
+                throw new InvalidOperationException("Starting a new transaction is not permitted: transaction " + document.openTransaction.Name + " is open.");
+            document.openTransaction = this;
             elementCount = document.elements.Count;
             position = document.ActiveProjectLocation.GetProjectPosition(XYZ.Zero);
         }
 
-        public void Commit() { document.LastTransaction = Name + ": committed"; }
+        public bool HasStarted() { return document.openTransaction == this; }
+
+        void End()
+        {
+            if (!HasStarted())
+                throw new InvalidOperationException("The transaction " + Name + " has not been started.");
+            document.openTransaction = null;
+        }
+
+        public void Commit() { End(); document.LastTransaction = Name + ": committed"; }
 
         public void RollBack()
         {
+            End();
             document.elements.RemoveRange(elementCount, document.elements.Count - elementCount);
             document.ActiveProjectLocation.SetProjectPosition(XYZ.Zero, position);
             document.LastTransaction = Name + ": rolled back";

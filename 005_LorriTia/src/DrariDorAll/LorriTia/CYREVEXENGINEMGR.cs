@@ -57,6 +57,7 @@ namespace DrariDor
         extern static private void AdBloomRevNav_set_chat_member_joined_cb([MarshalAs(UnmanagedType.FunctionPtr)]C_ChatMemberJoined_CB _c_chat_member_joined_cb);
 
         private delegate void C_BloomStatus_CB(String bloom_status);
+        private C_BloomStatus_CB m_bloomStatusCB; // held while the native library keeps it
      [DllImportAttribute("AdBloom.dll", EntryPoint = "AdBloom_set_bloom_status_cb", CallingConvention = CallingConvention.Cdecl)]
      extern static private void AdBloom_set_bloom_status_cb([MarshalAs(UnmanagedType.FunctionPtr)] C_BloomStatus_CB _c_bloom_status_cb);
 
@@ -113,7 +114,8 @@ namespace DrariDor
 
          IsBloomAvailable = AdBloom_has_member("BloomCE");
          update_ui_bloom_status("BloomCE", (IsBloomAvailable ? 1 : 0));
-         AdBloom_set_bloom_status_cb(unused_bloom_status_cb);
+         m_bloomStatusCB = unused_bloom_status_cb;
+         AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
          this.gb_Export.Text = "Export to " + ProdInfo.shortName;
             this.gb_Import.Text = "Import from " + ProdInfo.shortName;
@@ -164,6 +166,8 @@ namespace DrariDor
         }
         private void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
         {
+            if (AdBloom_has_member("BloomCE") == IsBloomAvailable)
+                return; // unchanged: keep the import's result, progress or error
             IsBloomAvailable = AdBloom_has_member("BloomCE");
             update_ui_bloom_status("BloomCE", (IsBloomAvailable ? 1 : 0));
         }
@@ -384,7 +388,7 @@ namespace DrariDor
                                 {
                                     bool ok = doc.Import(path, dwgImportOptions, (Autodesk.Revit.DB.View)v3, out resultId);
                                     CYREVEXENGINEMGR.print_line("doc.Import = " + ok.ToString());
-                                    success = ok;
+                                    success = success || ok;
                                 }
                                 catch (System.Exception e2)
                                 {
@@ -493,10 +497,7 @@ namespace DrariDor
 
             Autodesk.Revit.DB.View3D v3 = doc.ActiveView as Autodesk.Revit.DB.View3D;
 
-            if (tx == null)
-            {
-                tx = new Autodesk.Revit.DB.Transaction(doc, "BloomConnect");
-            }
+            Autodesk.Revit.DB.Transaction tx = new Autodesk.Revit.DB.Transaction(doc, "BloomConnect"); // the export's own: an import may hold this.tx
             try
             {
                 tx.Start();
@@ -566,9 +567,12 @@ namespace DrariDor
             catch (Exception ex)
             {
                 print_line("Revit Export Exception: " + ex.ToString());
+                idStatusMessageValue.Text = "Export failed: " + ex.Message;
+                idStatusMessageValue.ForeColor = System.Drawing.Color.FromArgb(220, 0, 0);
             }
             //no changes to the document need to be made on export
-            tx.RollBack();
+            if (tx.HasStarted())
+                tx.RollBack();
             tx = null;
         }
 
@@ -819,6 +823,7 @@ namespace DrariDor
         protected override void Dispose(bool disposing)
         {
             AdBloom_reset_chat_member_joined_cb();
+            AdBloom_set_bloom_status_cb(null);
             if (disposing && (components != null))
             {
                 components.Dispose();

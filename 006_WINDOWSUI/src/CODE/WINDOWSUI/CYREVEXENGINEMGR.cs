@@ -73,6 +73,7 @@ namespace DrariDor
         private System.Windows.Forms.LinkLabel idDownloadLink;
 
         delegate void C_BloomStatus_CB(string bloom_status);
+        C_BloomStatus_CB m_bloomStatusCB; // held while the native library keeps it
         delegate void C_ChatMemberJoined_CB(string chat_member, int joined);
         delegate void C_ImportStart_CB(IntPtr adoc, int nPlane, int nCyl, int nPointCloud);
         delegate void C_ImportFinishRevNav_CB(IntPtr adoc, String serializedImportOptions);
@@ -161,7 +162,8 @@ namespace DrariDor
                 update_ui_bloom_status("BloomCE", 0);
             }
 
-            AdBloom_set_bloom_status_cb(unused_bloom_status_cb);
+            m_bloomStatusCB = unused_bloom_status_cb;
+            AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
             this.gb_Export.Text = "Export to " + ProdInfo.shortName;
             this.gb_Import.Text = "Import from " + ProdInfo.shortName;
@@ -219,6 +221,10 @@ namespace DrariDor
         // This is the method to run when the timer is raised.
         private void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
         {
+            if (AdBloom_has_member("BloomCE") == IsBloomAvailable)
+            {
+                return; // unchanged: keep the import's result, progress or error
+            }
             if (AdBloom_has_member("BloomCE"))
             {
                 update_ui_bloom_status("BloomCE", 1);
@@ -439,7 +445,7 @@ namespace DrariDor
                                 {
                                     var result = doc.Import(new_path, dwgimportoptions, view3d, out elemId);
                                     print_line("doc.Import = " + result.ToString());
-                                    doImporting = result;
+                                    doImporting = doImporting || result;
                                 }
                                 catch (System.Exception ex2)
                                 {
@@ -558,10 +564,7 @@ namespace DrariDor
                 return;
             }
 
-            if (tx == null)
-            {
-                tx = new Transaction(doc, "BloomConnect");
-            }
+            Transaction tx = new Transaction(doc, "BloomConnect"); // the export's own: an import may hold this.tx
             try
             {
                 tx.Start();
@@ -634,8 +637,14 @@ namespace DrariDor
             catch (System.Exception ex)
             {
                 print_line("Revit Export Exception: " + ex.ToString());
+                idStatusMessageValue.Text = "Export failed: " + ex.Message;
+                idStatusMessageValue.ForeColor
+                    = System.Drawing.Color.FromArgb(0xdc, 0x00, 0x00);
             }
-            tx.RollBack();
+            if (tx.HasStarted())
+            {
+                tx.RollBack();
+            }
             tx = null;
         }
 
@@ -784,6 +793,7 @@ namespace DrariDor
         protected override void Dispose(bool disposing)
         {
             AdBloom_reset_chat_member_joined_cb();
+            AdBloom_set_bloom_status_cb(null);
             if (disposing && (components != null))
             {
                 components.Dispose();
