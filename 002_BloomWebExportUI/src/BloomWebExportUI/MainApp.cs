@@ -38,6 +38,7 @@ namespace BloomWebExportUI
             dlg.Filter = "e57 format|*.e57|RCP format|*.rcp";
 			dlg.Title = "Save the pointcloud File";			
 			dlg.ShowDialog();
+			dlg.Dispose(); // FileName stays readable
 			if (dlg.FileName == "")
 			{
 				idStatusMessageValue.Text = "Please provide a valid filename";
