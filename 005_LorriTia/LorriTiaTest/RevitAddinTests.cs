@@ -100,6 +100,15 @@ namespace RevitAddinTest
             return printed.ToString();
         }
 
+        // Starts a web import of url and waits until its download runs.
+        static void StartDownloading(CYREVEXENGINEMGR dialog, string url)
+        {
+            dialog.Show();
+            Get<RichTextBox>(dialog, "richTextBoxURL").Text = "{\"url\":\"" + url + "\",\"sas\":\"\"}";
+            Click(dialog, "btn_Import_Click");
+            PumpUntil(() => Status(dialog).StartsWith("Downloading"));
+        }
+
         [Fact]
         public void The_command_opens_the_dialog_with_the_version_update()
         {
@@ -247,10 +256,7 @@ namespace RevitAddinTest
                 {
                     using (var dialog = NewDialog())
                     {
-                        dialog.Show();
-                        Get<RichTextBox>(dialog, "richTextBoxURL").Text = "{\"url\":\"" + url + "\",\"sas\":\"\"}";
-                        Click(dialog, "btn_Import_Click");
-                        PumpUntil(() => Status(dialog).StartsWith("Downloading"));
+                        StartDownloading(dialog, url);
                         Click(dialog, "Cancel_Click");
                         Assert.Equal("Import cancelled", Status(dialog));
                         Assert.Equal("BloomConnect: rolled back", document.LastTransaction);
@@ -272,10 +278,7 @@ namespace RevitAddinTest
                 {
                     using (var dialog = NewDialog())
                     {
-                        dialog.Show();
-                        Get<RichTextBox>(dialog, "richTextBoxURL").Text = "{\"url\":\"" + url + "\",\"sas\":\"\"}";
-                        Click(dialog, "btn_Import_Click");
-                        PumpUntil(() => Status(dialog).StartsWith("Downloading"));
+                        StartDownloading(dialog, url);
                         Click(dialog, "btn_Export_Click");
                         PumpUntil(() => Status(dialog).StartsWith("Successfully imported data."));
                         CancelLeftover(dialog);
