@@ -166,9 +166,10 @@ namespace DrariDor
         }
         private void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
         {
-            if (AdBloom_has_member("BloomCE") == IsBloomAvailable)
+            bool available = AdBloom_has_member("BloomCE");
+            if (available == IsBloomAvailable)
                 return; // unchanged: keep the import's result, progress or error
-            IsBloomAvailable = AdBloom_has_member("BloomCE");
+            IsBloomAvailable = available;
             update_ui_bloom_status("BloomCE", (IsBloomAvailable ? 1 : 0));
         }
 
@@ -573,7 +574,6 @@ namespace DrariDor
             //no changes to the document need to be made on export
             if (tx.HasStarted())
                 tx.RollBack();
-            tx = null;
         }
 
         private XYZ getProjectBasePoint(Document doc)

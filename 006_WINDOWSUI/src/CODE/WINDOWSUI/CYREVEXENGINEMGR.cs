@@ -221,11 +221,12 @@ namespace DrariDor
         // This is the method to run when the timer is raised.
         private void TimerEventProcessor(Object myObject, EventArgs myEventArgs)
         {
-            if (AdBloom_has_member("BloomCE") == IsBloomAvailable)
+            bool available = AdBloom_has_member("BloomCE");
+            if (available == IsBloomAvailable)
             {
                 return; // unchanged: keep the import's result, progress or error
             }
-            if (AdBloom_has_member("BloomCE"))
+            if (available)
             {
                 update_ui_bloom_status("BloomCE", 1);
             }
@@ -645,7 +646,6 @@ namespace DrariDor
             {
                 tx.RollBack();
             }
-            tx = null;
         }
 
         private void label1_Click(object sender, EventArgs e)
