@@ -33,6 +33,9 @@ namespace AddinBloomTest
             Directory.Delete(bloomce, true);
         }
 
+        [System.Runtime.InteropServices.DllImport("AdBloom.dll")]
+        static extern int AdBloom_importSnapshot(IntPtr adoc, System.Text.StringBuilder path, int len);
+
         static PluginRecord LoadAddin()
         {
             return Host.Load(typeof(CommandHandler).Assembly).Single();
@@ -186,6 +189,7 @@ namespace AddinBloomTest
                 {
                     Click(dialog, "btn_Import_Click");
                     PumpUntil(() => Status(dialog).StartsWith("Import failed: "));
+                    Assert.Equal(-1, AdBloom_importSnapshot(dialog.m_adoc, new System.Text.StringBuilder(1024), 1024)); // the import document is ended
                     CancelLeftover(dialog);
                 }
                 Environment.SetEnvironmentVariable("BLOOMCE_DESKTOP", null);

@@ -442,6 +442,7 @@ namespace NavisworksBloom
             }
             catch (Exception ex)
             {
+                AdBloomRevNav_importend(m_adoc);
                 idStatusMessageValue.Text = "Import failed: " + ex.Message;
                 idStatusMessageValue.ForeColor = System.Drawing.Color.FromArgb(220, 0, 0);
                 progressBar1.Visible = false;
@@ -538,6 +539,7 @@ namespace NavisworksBloom
             string tempPath = System.IO.Path.GetTempFileName();
             bool exportSucceeded = false;
 
+            File.Delete(tempPath); // only its unique name is used
             tempPath = System.IO.Path.ChangeExtension(tempPath, ".dwf");
             Autodesk.Navisworks.Api.Application.ActiveDocument.ExportAsDwf(tempPath);
             if (File.Exists(tempPath))
@@ -557,7 +559,7 @@ namespace NavisworksBloom
                     final_arguments[0] = (object)(tempPath);
 
                     pr.LoadedPlugin.GetType().InvokeMember("Execute", BindingFlags.InvokeMethod, null, pr.LoadedPlugin, final_arguments);
-                    exportSucceeded = true;
+                    exportSucceeded = File.Exists(tempPath);
                 }
             }
             

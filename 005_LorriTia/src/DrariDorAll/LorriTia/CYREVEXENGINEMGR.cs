@@ -416,6 +416,7 @@ namespace DrariDor
                 }
 
                 AdBloomRevNav_importend(this.m_adoc);
+                this.m_adoc = System.IntPtr.Zero; // ended: the catch must not end it again
 
             progressBar1.Visible = false;
 
@@ -430,6 +431,7 @@ namespace DrariDor
             }
             catch (Exception exc)
             {
+                AdBloomRevNav_importend(this.m_adoc);
                 this.tx?.RollBack();
                 this.tx = null;
 
@@ -516,6 +518,7 @@ namespace DrariDor
                 string doc_path = Path.GetFileNameWithoutExtension(full_path);
 
                 string new_path = System.IO.Path.GetTempFileName();
+                File.Delete(new_path); // only its unique name is used
                 new_path = System.IO.Path.ChangeExtension(new_path, ".ifc");
 
                 string file_name = Path.GetFileNameWithoutExtension(new_path);

@@ -475,6 +475,7 @@ namespace DrariDor
                         = System.Drawing.Color.FromArgb(0xdc, 0x00, 0x00);
                 }
                 AdBloomRevNav_importend(m_adoc);
+                m_adoc = System.IntPtr.Zero; // ended: the catch must not end it again
                 progressBar1.Visible = false;
                 if (doImporting)
                 {
@@ -488,6 +489,7 @@ namespace DrariDor
             }
             catch (System.Exception ex)
             {
+                AdBloomRevNav_importend(m_adoc);
                 tx?.RollBack(); // rollback the imports
                 tx = null;
                 idStatusMessageValue.Text = "CloudEngine did not send any data";
@@ -585,6 +587,7 @@ namespace DrariDor
                 String filename = Path.GetFileNameWithoutExtension(pathname);
 
                 var fp = Path.GetTempFileName();
+                File.Delete(fp); // only its unique name is used
                 fp = Path.ChangeExtension(fp, ".ifc");
 
                 String sanitized_filename = Path.GetFileNameWithoutExtension(fp);
