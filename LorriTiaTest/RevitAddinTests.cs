@@ -10,7 +10,7 @@ using TestSupport;
 using Xunit;
 using static TestSupport.FormDriver;
 
-// Compiled into the tests of both Revit add-ins: LorriTia (005) and, with WINDOWSUI defined, WINDOWSUI (006).
+// Compiled into the tests of both Revit add-ins: LorriTia and, with WINDOWSUI defined, WINDOWSUI.
 namespace RevitAddinTest
 {
     public class RevitAddinTests : IDisposable
