@@ -107,7 +107,7 @@ namespace NavisworksBloom
             {
                 chat_member_joined_cb("BloomCE", 0);
             }
-            m_bloomStatusCB = unused_bloom_status_cb;
+            m_bloomStatusCB = bloom_status_cb;
             AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
             gb_Export.Text = "Export to " + ProdInfo.shortName;
@@ -147,7 +147,7 @@ namespace NavisworksBloom
             // We don't want to call the "chat_member_joined_cb()" here because it is called during the garbage management and crashes the system
         }
 
-        void unused_bloom_status_cb(string bloom_status) { idStatusMessageValue.Text = bloom_status; }
+        void bloom_status_cb(string bloom_status) { idStatusMessageValue.Text = bloom_status; }
 
         void update_ui()
         {

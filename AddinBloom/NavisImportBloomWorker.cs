@@ -69,12 +69,12 @@ namespace NavisworksBloom
             });
         }
 
-        private async Task<NavisImportedDataDoc> LongRunningOperationWithCancellationTokenAsync(NavisImportOptions revitImportOptions, CancellationToken cancellationToken)
+        private async Task<NavisImportedDataDoc> LongRunningOperationWithCancellationTokenAsync(NavisImportOptions navisImportOptions, CancellationToken cancellationToken)
         {
             var tcs = new TaskCompletionSource<NavisImportedDataDoc>();
             cancellationToken.Register(() => tcs.TrySetCanceled());
 
-            var task = import_pointcloud(revitImportOptions);
+            var task = import_pointcloud(navisImportOptions);
 
             if (task == await Task.WhenAny(task, tcs.Task))
             {
@@ -84,9 +84,9 @@ namespace NavisworksBloom
 
             return await tcs.Task;
         }
-        public async Task<NavisImportedDataDoc> btn_Import_Click(NavisImportOptions revitImportOptions, CancellationTokenSource cancellationTokenSource)
+        public async Task<NavisImportedDataDoc> btn_Import_Click(NavisImportOptions navisImportOptions, CancellationTokenSource cancellationTokenSource)
         {
-            var keyBoardTask = Task.Run(() =>
+            var cancellationTask = Task.Run(() =>
             {
                 do
                { }
@@ -95,7 +95,7 @@ namespace NavisworksBloom
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
+                var result = await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
                 return result;
             }
             catch (TaskCanceledException)
@@ -103,7 +103,7 @@ namespace NavisworksBloom
                 Console.WriteLine("Task\twas\tcancelled");
             }
 
-            await keyBoardTask;
+            await cancellationTask;
             return importedDataDoc;
         }
     }
@@ -152,7 +152,7 @@ namespace NavisworksBloom
             m_progressCB(serializedProgressData);
         }
 
-        private Task<NavisImportedDataDoc> import_pointcloud(NavisImportOptions revitImportOptions)
+        private Task<NavisImportedDataDoc> import_pointcloud(NavisImportOptions navisImportOptions)
         {
             importedDataDoc.Reset();
 
@@ -163,17 +163,17 @@ namespace NavisworksBloom
             return Task.Run(() =>
             {
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
-                AdBloomRevNav_tell_bloomce_request_import(serializer.Serialize(revitImportOptions));
+                AdBloomRevNav_tell_bloomce_request_import(serializer.Serialize(navisImportOptions));
                 return importedDataDoc;
             });
         }
 
-        private async Task<NavisImportedDataDoc> LongRunningOperationWithCancellationTokenAsync(NavisImportOptions revitImportOptions, CancellationToken cancellationToken)
+        private async Task<NavisImportedDataDoc> LongRunningOperationWithCancellationTokenAsync(NavisImportOptions navisImportOptions, CancellationToken cancellationToken)
         {
             var tcs = new TaskCompletionSource<NavisImportedDataDoc>();
             cancellationToken.Register(() => tcs.TrySetCanceled());
 
-            var task = import_pointcloud(revitImportOptions);
+            var task = import_pointcloud(navisImportOptions);
 
             if (task == await Task.WhenAny(task, tcs.Task))
             {
@@ -184,9 +184,9 @@ namespace NavisworksBloom
             return await tcs.Task;
         }
 
-            public async Task<NavisImportedDataDoc> btn_Import_Click(NavisImportOptions revitImportOptions, CancellationTokenSource cancellationTokenSource)
+            public async Task<NavisImportedDataDoc> btn_Import_Click(NavisImportOptions navisImportOptions, CancellationTokenSource cancellationTokenSource)
         {
-            var keyBoardTask = Task.Run(() =>
+            var cancellationTask = Task.Run(() =>
             {
                 do
                { }
@@ -196,7 +196,7 @@ namespace NavisworksBloom
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
+                var result = await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
                 return result;
             }
             catch (TaskCanceledException)
@@ -204,7 +204,7 @@ namespace NavisworksBloom
                 Console.WriteLine("Task\twas\tcancelled");
             }
 
-            await keyBoardTask;
+            await cancellationTask;
             return importedDataDoc;
         }
     }

@@ -46,7 +46,7 @@ namespace BloomWebExportUI
             this.richTextBoxURL.Size = new System.Drawing.Size(876, 139);
             this.richTextBoxURL.TabIndex = 1;
             this.richTextBoxURL.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
-            this.richTextBoxURL.TextChanged += new System.EventHandler(this.txtbSecuritToken_TextChanged);
+            this.richTextBoxURL.TextChanged += new System.EventHandler(this.richTextBoxURL_TextChanged);
             // 
             // btnExport
             // 

@@ -110,7 +110,7 @@ namespace BloomWebExportUI
             }
         }
 
-        private void txtbSecuritToken_TextChanged(object sender, EventArgs e)
+        private void richTextBoxURL_TextChanged(object sender, EventArgs e)
         {
             String serializedBloomToken = richTextBoxURL.Text;
             serializedBloomToken = serializedBloomToken.Trim();

@@ -72,26 +72,26 @@ namespace BloomWebExportUI
         private async Task<ExportResult> LongRunningOperationWithCancellationTokenAsync(
             AdBloomWebToken bloomToken, CancellationToken cancellationToken)
         {
-            var _delayOperationTaskCompletionSource = new TaskCompletionSource<ExportResult>();
+            var tcs = new TaskCompletionSource<ExportResult>();
 
-            cancellationToken.Register(() => _delayOperationTaskCompletionSource.TrySetCanceled());
+            cancellationToken.Register(() => tcs.TrySetCanceled());
 
 
             var task = _do_export(bloomToken);
 
-            if (await Task.WhenAny(task, _delayOperationTaskCompletionSource.Task) == task)
+            if (await Task.WhenAny(task, tcs.Task) == task)
             {
                 var result = await task;
 
-                _delayOperationTaskCompletionSource.TrySetResult(result);
+                tcs.TrySetResult(result);
             }
               
-            return await _delayOperationTaskCompletionSource.Task;
+            return await tcs.Task;
         }
 
         public async Task<ExportResult> btn_Click(AdBloomWebToken bloomToken, CancellationTokenSource cancellationTokenSource)
         {
-            var keyBoardTask = Task.Run(() =>
+            var cancellationTask = Task.Run(() =>
             {
                 while (!cancellationTokenSource.IsCancellationRequested)
                     ;
@@ -105,7 +105,7 @@ namespace BloomWebExportUI
             catch (TaskCanceledException)
             {
                 Console.WriteLine("Task\twas\tcancelled");
-                await keyBoardTask;
+                await cancellationTask;
                 return (exportResult);
             }
         }

@@ -114,7 +114,7 @@ namespace DrariDor
 
          IsBloomAvailable = AdBloom_has_member("BloomCE");
          update_ui_bloom_status("BloomCE", (IsBloomAvailable ? 1 : 0));
-         m_bloomStatusCB = unused_bloom_status_cb;
+         m_bloomStatusCB = bloom_status_cb;
          AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
          this.gb_Export.Text = "Export to " + ProdInfo.shortName;
@@ -156,10 +156,10 @@ namespace DrariDor
             myTimer.Start();
             print_line("Revit Timer Event : start");
 
-            this.FormClosed += new FormClosedEventHandler(Form1_FormClosed);
+            this.FormClosed += new FormClosedEventHandler(CYREVEXENGINEMGR_FormClosed);
         }
 
-        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        private void CYREVEXENGINEMGR_FormClosed(object sender, FormClosedEventArgs e)
         {
             print_line("Revit Timer Event : destroy");
             myTimer.Stop();
@@ -180,7 +180,7 @@ namespace DrariDor
         {
         }
 
-        void unused_bloom_status_cb(String bloom_status)
+        void bloom_status_cb(String bloom_status)
         {
             idStatusMessageValue.Text = bloom_status;
         }
@@ -308,20 +308,20 @@ namespace DrariDor
             cancellationTokenSource = new CancellationTokenSource();
             if (!string.IsNullOrEmpty(bloomToken.url))
             {
-                RevitImportWeb btn = new RevitImportWeb();
-                    btn.m_progressCB = this.c_importProgressBar_cb;
-                    await btn.btn_Import_Click(importOption, cancellationTokenSource);
-                    importDoc = btn.importedDataDoc;
+                RevitImportWeb importer = new RevitImportWeb();
+                    importer.m_progressCB = this.c_importProgressBar_cb;
+                    await importer.btn_Import_Click(importOption, cancellationTokenSource);
+                    importDoc = importer.importedDataDoc;
 
-                btn = null;
+                importer = null;
             }
             else
             {
-                RevitImportDesktop btn = new RevitImportDesktop();
-                btn.m_progressCB = this.c_importProgressBar_cb;
-                await btn.btn_Import_Click(importOption, cancellationTokenSource);
-                importDoc = btn.importedDataDoc;
-                btn = null;
+                RevitImportDesktop importer = new RevitImportDesktop();
+                importer.m_progressCB = this.c_importProgressBar_cb;
+                await importer.btn_Import_Click(importOption, cancellationTokenSource);
+                importDoc = importer.importedDataDoc;
+                importer = null;
             }
 
             this.m_importedData = importDoc.importedData;

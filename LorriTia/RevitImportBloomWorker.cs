@@ -85,7 +85,7 @@ namespace DrariDor
         }
         public async Task<RevitImportedDataDoc> btn_Import_Click(RevitImportOptions revitImportOptions, CancellationTokenSource cancellationTokenSource)
         {
-            var keyBoardTask = Task.Run(() =>
+            var cancellationTask = Task.Run(() =>
             {
                 do
                { }
@@ -102,7 +102,7 @@ namespace DrariDor
                 Console.WriteLine("Task\twas\tcancelled");
             }
 
-            await keyBoardTask;
+            await cancellationTask;
             return importedDataDoc;
         }
     }
@@ -185,7 +185,7 @@ namespace DrariDor
 
             public async Task<RevitImportedDataDoc> btn_Import_Click(RevitImportOptions revitImportOptions, CancellationTokenSource cancellationTokenSource)
         {
-            var keyBoardTask = Task.Run(() =>
+            var cancellationTask = Task.Run(() =>
             {
                 do
                { }
@@ -203,7 +203,7 @@ namespace DrariDor
                 Console.WriteLine("Task\twas\tcancelled");
             }
 
-            await keyBoardTask;
+            await cancellationTask;
             return importedDataDoc;
         }
     }

@@ -162,7 +162,7 @@ namespace DrariDor
                 update_ui_bloom_status("BloomCE", 0);
             }
 
-            m_bloomStatusCB = unused_bloom_status_cb;
+            m_bloomStatusCB = bloom_status_cb;
             AdBloom_set_bloom_status_cb(m_bloomStatusCB);
 
             this.gb_Export.Text = "Export to " + ProdInfo.shortName;
@@ -208,11 +208,11 @@ namespace DrariDor
             print_line("Revit Timer Event : " + "start");
 
 
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(Form1_FormClosed);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(CYREVEXENGINEMGR_FormClosed);
         }
 
 
-        private void Form1_FormClosed(Object sender, System.Windows.Forms.FormClosedEventArgs e)
+        private void CYREVEXENGINEMGR_FormClosed(Object sender, System.Windows.Forms.FormClosedEventArgs e)
         {
             print_line("Revit Timer Event : " + "destroy");
             myTimer.Stop();
@@ -239,7 +239,7 @@ namespace DrariDor
         {
         }
 
-        void unused_bloom_status_cb(string bloom_status)
+        void bloom_status_cb(string bloom_status)
         {
             idStatusMessageValue.Text = bloom_status;
         }
@@ -385,22 +385,21 @@ namespace DrariDor
                 m_importedData = importeddatadoc.importedData;
                 m_adoc = importeddatadoc.m_adoc;
                 //get import data here 
-                string path = doc.PathName;
-                bool doImporting = false;
+                bool success = false;
                 for (int iPointCloud = 0; iPointCloud < m_importedData.NumPointCloud; iPointCloud++)
                 {
                     StringBuilder path_pointcloud = new StringBuilder(1024);
                     if (AdBloom_importpointcloud(m_adoc, iPointCloud, path_pointcloud, 1024) == 0)
                     {
-                        string new_path = path_pointcloud.ToString();
-                        if (System.IO.File.Exists(new_path))
+                        string path = path_pointcloud.ToString();
+                        if (System.IO.File.Exists(path))
                         {
                             // create pointcloud
                             Autodesk.Revit.DB.PointCloudType pointCloudType = Autodesk.Revit.DB.PointCloudType.Create(doc,
-                                "rcp", new_path);
+                                "rcp", path);
                             Autodesk.Revit.DB.PointCloudInstance pointCloudInstance =
                             Autodesk.Revit.DB.PointCloudInstance.Create(commandData.Application.ActiveUIDocument.Document, pointCloudType.Id, Transform.Identity);
-                            doImporting = true;
+                            success = true;
                         }
                     }
                 }
@@ -413,9 +412,9 @@ namespace DrariDor
                     StringBuilder path_dwg = new StringBuilder(1024);
                     if (AdBloom_importdwg(m_adoc, iDwg, path_dwg, 1024) == 0)
                     {
-                        string new_path = path_dwg.ToString();
-                        print_line(" dwg path = "+ new_path);
-                        if (System.IO.File.Exists(new_path))
+                        string path = path_dwg.ToString();
+                        print_line(" dwg path = "+ path);
+                        if (System.IO.File.Exists(path))
                         {
                             DWGImportOptions dwgimportoptions = new DWGImportOptions();
                             dwgimportoptions.ColorMode = ImportColorMode.Inverted;
@@ -423,20 +422,20 @@ namespace DrariDor
                             ElementId elemId = null;
                             try
                             {
-                                var result = doc.Import(new_path, dwgimportoptions, view3d, out elemId);
+                                var result = doc.Import(path, dwgimportoptions, view3d, out elemId);
                                 print_line("Shared_import result = " + result.ToString());
-                                doImporting = true;
+                                success = true;
                             }
                             catch (System.NullReferenceException ex)
                             {
-                                doImporting = true;
+                                success = true;
                                 // https://forums.autodesk.com/t5/revit-api-forum/odd-importinstance-bug-nullreferenceexception-within-ad-gt/td-p/6325909
                                 // the above bug means that the shared exception will cause NullReferenceException, so this is fine.
                                 print_line("Shared worked but exception: " + ex.ToString());
                             }
                             catch (InternalException)
                             {
-                                doImporting = true;
+                                success = true;
                             } 
                             catch (System.Exception ex)
                             {
@@ -444,9 +443,9 @@ namespace DrariDor
                                 dwgimportoptions.Placement = ImportPlacement.Origin;
                                 try
                                 {
-                                    var result = doc.Import(new_path, dwgimportoptions, view3d, out elemId);
+                                    var result = doc.Import(path, dwgimportoptions, view3d, out elemId);
                                     print_line("doc.Import = " + result.ToString());
-                                    doImporting = doImporting || result;
+                                    success = success || result;
                                 }
                                 catch (System.Exception ex2)
                                 {
@@ -462,7 +461,7 @@ namespace DrariDor
 
 
                 }
-                if (doImporting)
+                if (success)
                 {
                     idStatusMessageValue.Text = "Successfully imported data. Close this option box to view it.";
                     idStatusMessageValue.ForeColor
@@ -477,7 +476,7 @@ namespace DrariDor
                 AdBloomRevNav_importend(m_adoc);
                 m_adoc = System.IntPtr.Zero; // ended: the catch must not end it again
                 progressBar1.Visible = false;
-                if (doImporting)
+                if (success)
                 {
                     tx?.Commit(); // to import into an actual document
                 }
