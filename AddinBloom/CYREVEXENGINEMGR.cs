@@ -261,8 +261,7 @@ namespace NavisworksBloom
                     //User loaded the URL and pressed Press Import button on this form
                     importOptions.url = bloomToken.url;
                     importOptions.sas = bloomToken.sas;
-                    string revit_doc_path = Autodesk.Navisworks.Api.Application.ActiveDocument.FileName;
-                    importOptions.revit_doc_path = revit_doc_path;
+                    importOptions.revit_doc_path = Autodesk.Navisworks.Api.Application.ActiveDocument.FileName;
                     if(radioButton20M.Checked)
                     {
                         importOptions.max_level = -1;
@@ -295,8 +294,6 @@ namespace NavisworksBloom
 
                 importedData = importData.importedData;
                 m_adoc = importData.m_adoc;
-
-                string doc_name = Autodesk.Navisworks.Api.Application.ActiveDocument.FileName;
 
                 bool hasData = false;
                 for (Int32 iPointCloud = 0; iPointCloud < importedData.NumPointCloud; ++iPointCloud)
@@ -501,17 +498,17 @@ namespace NavisworksBloom
         {
             switch (Autodesk.Navisworks.Api.Application.ActiveDocument.Units)
             {
-                case (Units.Centimeters): return 1e-2; break;
-                case (Units.Feet): return 12.0d*2.54d/100.0d; break;
-                case (Units.Inches): return 2.54d/100.0d; break;
-                case (Units.Kilometers): return 1e3; break;
-                case (Units.Meters): return 1.0d; break;
-                case (Units.Microinches): return 1e-6*2.54d/100.0d; break;
-                case (Units.Micrometers): return 1e-6; break;
-                case (Units.Miles): return 1609.34d; break;
-                case (Units.Millimeters): return 1e-3; break;
-                case (Units.Mils): return 1e-3*2.54d/100.0d; break;
-                case (Units.Yards): return 36.0d*2.54d/100.0d; break;
+                case (Units.Centimeters): return 1e-2;
+                case (Units.Feet): return 12.0d*2.54d/100.0d;
+                case (Units.Inches): return 2.54d/100.0d;
+                case (Units.Kilometers): return 1e3;
+                case (Units.Meters): return 1.0d;
+                case (Units.Microinches): return 1e-6*2.54d/100.0d;
+                case (Units.Micrometers): return 1e-6;
+                case (Units.Miles): return 1609.34d;
+                case (Units.Millimeters): return 1e-3;
+                case (Units.Mils): return 1e-3*2.54d/100.0d;
+                case (Units.Yards): return 36.0d*2.54d/100.0d;
                 default: return 1.0d;
             }
         }
@@ -519,17 +516,17 @@ namespace NavisworksBloom
         {
             switch (Autodesk.Navisworks.Api.Application.ActiveDocument.Units)
             {
-                case (Units.Centimeters): return "cm"; break;
-                case (Units.Feet): return "ft"; break;
-                case (Units.Inches): return "in"; break;
-                case (Units.Kilometers): return "km"; break;
-                case (Units.Meters): return "m"; break;
-                case (Units.Microinches): return "muin"; break;
-                case (Units.Micrometers): return "mu"; break;
-                case (Units.Miles): return "mi"; break;
-                case (Units.Millimeters): return "mm"; break;
-                case (Units.Mils): return "mils"; break;
-                case (Units.Yards): return "yd"; break;
+                case (Units.Centimeters): return "cm";
+                case (Units.Feet): return "ft";
+                case (Units.Inches): return "in";
+                case (Units.Kilometers): return "km";
+                case (Units.Meters): return "m";
+                case (Units.Microinches): return "muin";
+                case (Units.Micrometers): return "mu";
+                case (Units.Miles): return "mi";
+                case (Units.Millimeters): return "mm";
+                case (Units.Mils): return "mils";
+                case (Units.Yards): return "yd";
                 default: return "m";
             }
         }
@@ -556,7 +553,7 @@ namespace NavisworksBloom
                 {
                     if (!pr.IsLoaded) pr.LoadPlugin();
                     object[] final_arguments = new object[1];
-                    final_arguments[0] = (object)(tempPath);
+                    final_arguments[0] = tempPath;
 
                     pr.LoadedPlugin.GetType().InvokeMember("Execute", BindingFlags.InvokeMethod, null, pr.LoadedPlugin, final_arguments);
                     exportSucceeded = File.Exists(tempPath);
@@ -565,10 +562,8 @@ namespace NavisworksBloom
             
             if (exportSucceeded)
             {
-                string doc_name = Autodesk.Navisworks.Api.Application.ActiveDocument.FileName;
-
                 GNavisExportToBloom param = new GNavisExportToBloom();
-                param.doc_name = doc_name;
+                param.doc_name = Autodesk.Navisworks.Api.Application.ActiveDocument.FileName;
                 param.mesh_filename = tempPath;
                 param.units_conversion_factor = 1.0 / ExtractUnitsConversionFactor();
                 AdBloomNavis_export_to_bloom(param);

@@ -63,7 +63,7 @@ namespace NavisworksBloom
             {
                 JavaScriptSerializer serializer = new JavaScriptSerializer();
                 AdBloomRevNav_tell_bloomce_request_import(serializer.Serialize(navisImportOptions));
-                while (importedDataDoc.m_adoc == (IntPtr)0)
+                while (importedDataDoc.m_adoc == IntPtr.Zero)
                     System.Threading.Thread.Sleep(1000);
                 return importedDataDoc;
             });
@@ -95,8 +95,7 @@ namespace NavisworksBloom
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
-                return result;
+                return await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
             }
             catch (TaskCanceledException)
             {
@@ -196,8 +195,7 @@ namespace NavisworksBloom
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
-                return result;
+                return await LongRunningOperationWithCancellationTokenAsync(navisImportOptions,cancellationTokenSource.Token);
             }
             catch (TaskCanceledException)
             {
@@ -229,7 +227,7 @@ namespace NavisworksBloom
 
         public void Reset()
         {
-            m_adoc = (IntPtr)0;
+            m_adoc = IntPtr.Zero;
             importedData.Reset();
         }
     }

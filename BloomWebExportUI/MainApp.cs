@@ -18,8 +18,7 @@ namespace BloomWebExportUI
         {
             InitializeComponent();
 
-            Icon icon = Icon.ExtractAssociatedIcon("DesktopIcon.ico");
-            this.Icon = icon;
+            this.Icon = Icon.ExtractAssociatedIcon("DesktopIcon.ico");
             this.Text = "Export Cloud Engine data from web token";
 
             idStatusMessageValue.Text = "Paste security token from Cloud Engine Explorer above";

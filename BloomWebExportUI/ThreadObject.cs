@@ -55,7 +55,7 @@ namespace BloomWebExportUI
             m_importFinishCB = c_importFinish_cb;
             m_importProgressCB = c_importProgressBar_cb;
             BloomWebExporter_set_cb(m_importFinishCB, m_importProgressCB);
-            Task<ExportResult> _task = Task.Run(() =>
+            return Task.Run(() =>
             {
                 //------------------------------------------------
                 // Serialize the import options to pass to the C++ native-world
@@ -66,7 +66,6 @@ namespace BloomWebExportUI
                 return exportResult;
 
             });
-            return _task;
         }
 
         private async Task<ExportResult> LongRunningOperationWithCancellationTokenAsync(
@@ -106,7 +105,7 @@ namespace BloomWebExportUI
             {
                 Console.WriteLine("Task\twas\tcancelled");
                 await cancellationTask;
-                return (exportResult);
+                return exportResult;
             }
         }
     }

@@ -289,13 +289,11 @@ namespace DrariDor
 
                getAllBasePoints(doc, ref importOption.coords);
 
-               string revit_doc_path = "";
                 if (!string.IsNullOrEmpty(bloomToken.url))
                 {
                     importOption.url = bloomToken.url;
                     importOption.sas = bloomToken.sas;
-                    revit_doc_path = doc.PathName;
-                    importOption.revit_doc_path = revit_doc_path;
+                    importOption.revit_doc_path = doc.PathName;
 
                     if (radioButton20M.Checked)
                         importOption.max_level = -1;
@@ -313,7 +311,6 @@ namespace DrariDor
                     await importer.btn_Import_Click(importOption, cancellationTokenSource);
                     importDoc = importer.importedDataDoc;
 
-                importer = null;
             }
             else
             {
@@ -321,12 +318,10 @@ namespace DrariDor
                 importer.m_progressCB = this.c_importProgressBar_cb;
                 await importer.btn_Import_Click(importOption, cancellationTokenSource);
                 importDoc = importer.importedDataDoc;
-                importer = null;
             }
 
             this.m_importedData = importDoc.importedData;
             this.m_adoc = importDoc.m_adoc;
-            string doc_path = doc.PathName;
 
                 bool success = false;
                 if (m_importedData.NumPointCloud > 0)
@@ -366,7 +361,7 @@ namespace DrariDor
                             Autodesk.Revit.DB.ElementId resultId = null;
                             try
                             {
-                                bool ok = doc.Import(path, dwgImportOptions, (Autodesk.Revit.DB.View)v3, out resultId);
+                                bool ok = doc.Import(path, dwgImportOptions, v3, out resultId);
                                 CYREVEXENGINEMGR.print_line("Shared_import result = " + ok.ToString());
                                 success = true;
                             }
@@ -387,7 +382,7 @@ namespace DrariDor
                                 dwgImportOptions.Placement = Autodesk.Revit.DB.ImportPlacement.Centered;
                                 try
                                 {
-                                    bool ok = doc.Import(path, dwgImportOptions, (Autodesk.Revit.DB.View)v3, out resultId);
+                                    bool ok = doc.Import(path, dwgImportOptions, v3, out resultId);
                                     CYREVEXENGINEMGR.print_line("doc.Import = " + ok.ToString());
                                     success = success || ok;
                                 }
@@ -563,9 +558,7 @@ namespace DrariDor
                     param.sectionBox = rbox;
 
                     param.num_scopebox = i;
-                    RevitScopeBox2[] _vScopeBox = vScopeBox.ToArray();
-
-                    AdBloom_export_to_bloomce_REVIT3(param, _vScopeBox);
+                    AdBloom_export_to_bloomce_REVIT3(param, vScopeBox.ToArray());
                 }
             }
             catch (Exception ex)

@@ -94,8 +94,7 @@ namespace DrariDor
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
-                return result;
+                return await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
             }
             catch (TaskCanceledException)
             {
@@ -195,8 +194,7 @@ namespace DrariDor
 
             try
             {
-                var result = await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
-                return result;
+                return await LongRunningOperationWithCancellationTokenAsync(revitImportOptions,cancellationTokenSource.Token);
             }
             catch (TaskCanceledException)
             {

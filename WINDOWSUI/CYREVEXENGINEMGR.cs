@@ -351,8 +351,7 @@ namespace DrariDor
                 {
                     options.url = bloomToken.url;
                     options.sas = bloomToken.sas;
-                    string revit_doc_path = doc.PathName;
-                    options.revit_doc_path = revit_doc_path;
+                    options.revit_doc_path = doc.PathName;
                     if (radioButton20M.Checked)
                     {
                         options.max_level = -1;
@@ -371,7 +370,6 @@ namespace DrariDor
                     importer.m_progressCB = c_importProgressBar_cb;
                     await importer.btn_Import_Click(options, cancellationTokenSource);
                     importeddatadoc = importer.importedDataDoc;
-                    importer = null;
                 }
                 else
                 {
@@ -379,7 +377,6 @@ namespace DrariDor
                     importer.m_progressCB = c_importProgressBar_cb;
                     await importer.btn_Import_Click(options, cancellationTokenSource);
                     importeddatadoc = importer.importedDataDoc;
-                    importer = null;
                 }
 
                 m_importedData = importeddatadoc.importedData;
