@@ -15,8 +15,7 @@ namespace GoNet
         {
             try
             {
-                XDocument equation = JsonConvert.DeserializeXNode(json, root);
-                return equation.ToString();
+                return JsonConvert.DeserializeXNode(json, root).ToString();
             }
             catch (Exception e)
             {

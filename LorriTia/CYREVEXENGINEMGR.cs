@@ -509,7 +509,6 @@ namespace DrariDor
                     FilterViewId = commandData.Application.ActiveUIDocument.Document.ActiveView.Id
                 };
                 string full_path = doc.PathName;
-                string revit_doc_path = Path.GetDirectoryName(full_path);
                 string doc_path = Path.GetFileNameWithoutExtension(full_path);
 
                 string new_path = System.IO.Path.GetTempFileName();
@@ -734,12 +733,12 @@ namespace DrariDor
 
             this.btn_Import.Enabled = true;
 
-            string a = this.richTextBoxURL.Text;
-            a = a.Trim();
+            string serializedJson = this.richTextBoxURL.Text;
+            serializedJson = serializedJson.Trim();
             try
             {
                 JavaScriptSerializer ser = new JavaScriptSerializer();
-                bloomToken = ser.Deserialize<AdBloomWebToken>(a);
+                bloomToken = ser.Deserialize<AdBloomWebToken>(serializedJson);
                 if (!Uri.IsWellFormedUriString(bloomToken.url, System.UriKind.Absolute))
                 {
                     idStatusMessageValue.Text = "Error: Please use a URL such as https://pointhub.example/<ProjectPath>";

@@ -31,7 +31,7 @@ namespace DrariDor
         bool IsPointCloud = true;
         public static AdBloomVersioning versioning;
 
-        public IntPtr m_adoc = new System.IntPtr((int)0); // should be a handle to ad_cloud_document
+        public IntPtr m_adoc = IntPtr.Zero; // should be a handle to ad_cloud_document
 
         private RevitImportedData m_importedData;
 
@@ -205,7 +205,7 @@ namespace DrariDor
             myTimer.Interval = 2000;
             myTimer.Start();
 
-            print_line("Revit Timer Event : " + "start");
+            print_line("Revit Timer Event : start");
 
 
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(CYREVEXENGINEMGR_FormClosed);
@@ -214,7 +214,7 @@ namespace DrariDor
 
         private void CYREVEXENGINEMGR_FormClosed(Object sender, System.Windows.Forms.FormClosedEventArgs e)
         {
-            print_line("Revit Timer Event : " + "destroy");
+            print_line("Revit Timer Event : destroy");
             myTimer.Stop();
         }
 
@@ -261,7 +261,7 @@ namespace DrariDor
                     if (String.IsNullOrEmpty(idStatusMessageValue.Text))
                     {
                         idStatusMessageValue.Text =
-                            ("Please paste a token from cloud engine website");
+                            "Please paste a token from cloud engine website";
                     }
                     idStatusMessageValue.ForeColor
                        = System.Drawing.Color.FromArgb(0x00, 0x00, 0x00);
@@ -579,7 +579,6 @@ namespace DrariDor
                 options.FileVersion = IFCVersion.IFC2x3;
                 options.FilterViewId = doc.ActiveView.Id;
                 string pathname = doc.PathName;
-                String dirname = Path.GetDirectoryName(pathname);
                 String filename = Path.GetFileNameWithoutExtension(pathname);
 
                 var fp = Path.GetTempFileName();
@@ -588,7 +587,7 @@ namespace DrariDor
 
                 String sanitized_filename = Path.GetFileNameWithoutExtension(fp);
                 bool exportResult = doc.Export(Path.GetDirectoryName(fp), sanitized_filename, options);
-                if (exportResult == true)
+                if (exportResult)
                 {
                     GRevitExportToBloom param = new GRevitExportToBloom(1);
                     param.doc_name = filename;
@@ -610,27 +609,25 @@ namespace DrariDor
                         var bounds = new RevitScopeBox2(); // this is a struct type, not a reference type.
                         bounds.set(scopeBox);
 
-                        String name = scopeBox.Name;
-                        bounds.name = name; // Volume name
+                        bounds.name = scopeBox.Name; // Volume name
                         scopeBoxesList.Add(bounds);
                         numScopeboxes++;
                     }
                     param.num_sectionbox = 0;
-                    BoundingBoxXYZ bounds1 = new BoundingBoxXYZ();
+                    BoundingBoxXYZ sectionBoxBounds = new BoundingBoxXYZ();
                     RevitSectionBox box = new RevitSectionBox();
                     if (cropped)
                     {
-                        bounds1 = view3d.GetSectionBox();
+                        sectionBoxBounds = view3d.GetSectionBox();
                         box.name = activeview_name;
                         param.num_sectionbox = 1;
                     }
 
-                    box.set(bounds1);
+                    box.set(sectionBoxBounds);
                     param.sectionBox = box;
 
                     param.num_scopebox = numScopeboxes;
-                    RevitScopeBox2[] sb_array = scopeBoxesList.ToArray();
-                    AdBloom_export_to_bloomce_REVIT3(param, sb_array); //also sends filename to bloom
+                    AdBloom_export_to_bloomce_REVIT3(param, scopeBoxesList.ToArray()); //also sends filename to bloom
 
                 }
             }
@@ -710,7 +707,7 @@ namespace DrariDor
 
                 if (!System.Uri.IsWellFormedUriString(bloomToken.url, UriKind.Absolute))
                 {
-                    this.idStatusMessageValue.Text = ("Error: Please use a URL such as https://pointscan.example/<ProjectPath>");
+                    this.idStatusMessageValue.Text = "Error: Please use a URL such as https://pointscan.example/<ProjectPath>";
                     this.idStatusMessageValue.ForeColor
                         = System.Drawing.Color.FromArgb(0xdc, 0x00, 0x00);
                     bloomToken.Reset();
