@@ -310,7 +310,6 @@ namespace DrariDor
                     importer.m_progressCB = this.c_importProgressBar_cb;
                     await importer.btn_Import_Click(importOption, cancellationTokenSource);
                     importDoc = importer.importedDataDoc;
-
             }
             else
             {
